@@ -1,0 +1,421 @@
+using System;
+using System.IO;
+using MailMigrationWizard.View;
+
+
+
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+
+using log4net;
+
+namespace MailMigrationWizard.Presenter
+{
+    class ExportToOffice365Presenter
+    {
+        private string CLASS_NAME = "ExportToOffice365Presenter";
+        public static ILog m_objLogFile = LogManager.GetLogger("ExportToOffice365Presenter");
+        public MailMigrationWizard.View.ExportToOffice365 m_objExpToOffice365 = null;      
+      
+        
+        public ExportToOffice365Presenter(MailMigrationWizard.View.ExportToOffice365 p_objView)
+        {
+            m_objExpToOffice365 = p_objView;       
+        }
+        public void AdvSettings()
+        {
+            AdvanceSettings objAdvSetting = new AdvanceSettings();
+            try
+            {
+                if (m_objExpToOffice365.m_IsDominoMailBoxSelected)
+                {
+                    objAdvSetting.chkBoxRemoveEncryption.Enabled = false;
+                    objAdvSetting.lblRemoveEncryption.Enabled = false;
+                }
+                ResetAdvSettingOptions(objAdvSetting);
+                objAdvSetting.ShowDialog();
+                
+                if (objAdvSetting.ISAdvSettingsSelected)
+                {
+                    m_objExpToOffice365.m_ISAdvSettings = true;
+                    m_objExpToOffice365.m_ISHTMLFormatting = objAdvSetting.chkBoxHTMLFormatting.Checked;
+                    m_objExpToOffice365.m_ISInetHeader = objAdvSetting.chkBoxInetHeader.Checked;
+                    m_objExpToOffice365.m_ISAllDocs = objAdvSetting.chkBoxAllDocuments.Checked;
+                    m_objExpToOffice365.m_ISRemoveEncryption = objAdvSetting.chkBoxRemoveEncryption.Checked;
+                    m_objExpToOffice365.m_ISDockLink = objAdvSetting.chkBoxDocklink.Checked;                    
+
+                    if (objAdvSetting.chkBoxSetSMTP.Checked)
+                    {
+                        m_objExpToOffice365.m_ISSetSMTP = objAdvSetting.chkBoxSetSMTP.Checked;
+                        m_objExpToOffice365.m_StrSMTPFormat = objAdvSetting.cmbBoxSMTPFormat.SelectedItem.ToString();
+                        m_objExpToOffice365.m_StrDomainName = objAdvSetting.txtBoxDomainName.Text;                        
+                    }
+                    else
+                    {
+                        m_objExpToOffice365.m_ISSetSMTP = false;
+                        m_objExpToOffice365.m_StrSMTPFormat = "";
+                        m_objExpToOffice365.m_StrDomainName = "";
+                    }
+
+                    if (!string.IsNullOrEmpty(objAdvSetting.txtBoxCSVFilePath.Text))
+                    {
+                        m_objExpToOffice365.m_StrCSVFilePath = objAdvSetting.txtBoxCSVFilePath.Text;
+                        m_objExpToOffice365.m_ISAddCSV = true;                        
+                        ReadCSVFile(m_objExpToOffice365.m_StrCSVFilePath);
+                    }
+                    else
+                    {                        
+                        m_objExpToOffice365.m_ISAddCSV = false;
+                        m_objExpToOffice365.m_StrCSVFilePath = null;                        
+                        m_objExpToOffice365.CSVDictionary.Clear();
+                    }
+
+                    if (objAdvSetting.chkBoxFolderMapping.Checked)
+                    {
+                        m_objExpToOffice365.m_ISFolderMapping = true;
+                        m_objExpToOffice365.objMapFoldDictionary = objAdvSetting.objMapFoldDictionary;
+                    }
+                    else
+                    {
+                        m_objExpToOffice365.m_ISFolderMapping = false;
+                        m_objExpToOffice365.objMapFoldDictionary.Clear();
+                    }
+
+                    if (objAdvSetting.chkBoxIncldFold.Checked)
+                    {                        
+                        m_objExpToOffice365.m_ISIncludeFoldList = true;
+                        m_objExpToOffice365.m_IncludeFoldList.Clear();
+                        foreach (DataGridViewRow checkedRow in objAdvSetting.dtGridVwIncdFold.Rows)
+                        {
+                            if (checkedRow.Cells["IncludeFolders"].Value != null && !string.IsNullOrEmpty(checkedRow.Cells["IncludeFolders"].Value.ToString()))
+                                m_objExpToOffice365.m_IncludeFoldList.Add(checkedRow.Cells["IncludeFolders"].Value.ToString().Trim());
+                        }
+                    }
+                    else
+                    {
+                        m_objExpToOffice365.m_ISIncludeFoldList = false;
+                        m_objExpToOffice365.m_IncludeFoldList.Clear();
+                    }
+                }
+                if (!m_objExpToOffice365.m_ISAdvSettings)
+                {
+                    m_objExpToOffice365.chkAdvOptions.Checked = false;
+                }
+            }
+            catch (Exception exAdvSetting)
+            {
+            }
+        }
+
+        private void ReadCSVFile(string p_StrCSVPath)
+        {
+            string strCSVPath = p_StrCSVPath;
+            StreamReader objCSVReader = new StreamReader(strCSVPath);
+            string StrLine = objCSVReader.ReadLine();
+            StrLine = objCSVReader.ReadLine();
+            try
+            {
+                while (!string.IsNullOrEmpty(StrLine))
+                {
+                    string[] strArrTemp = StrLine.Split(new char[] { ',' });
+                    if (!string.IsNullOrEmpty(strArrTemp[0]) && !string.IsNullOrEmpty(strArrTemp[1]))
+                        m_objExpToOffice365.CSVDictionary.Add(strArrTemp[0], strArrTemp[1]);
+                    StrLine = objCSVReader.ReadLine();
+                }
+                
+            }
+            catch (Exception CSVExp)
+            {
+                m_objLogFile.Error(CLASS_NAME + "->" + "ReadCSVFile :" + CSVExp.Message);
+            }
+            finally
+            {
+                objCSVReader.Close();
+            }
+            
+        }
+        private void ResetAdvSettingOptions(AdvanceSettings p_objAdvSetting)
+        {
+            try
+            {
+                if (m_objExpToOffice365.m_ISAdvSettings)
+                {
+                    p_objAdvSetting.chkBoxHTMLFormatting.Checked = m_objExpToOffice365.m_ISHTMLFormatting;
+                    p_objAdvSetting.chkBoxInetHeader.Checked = m_objExpToOffice365.m_ISInetHeader;
+                    p_objAdvSetting.chkBoxRemoveEncryption.Checked = m_objExpToOffice365.m_ISRemoveEncryption;
+                    p_objAdvSetting.chkBoxAllDocuments.Checked = m_objExpToOffice365.m_ISAllDocs;
+                    p_objAdvSetting.chkBoxDocklink.Checked = m_objExpToOffice365.m_ISDockLink;
+                    p_objAdvSetting.chkBoxSetSMTP.Checked = m_objExpToOffice365.m_ISSetSMTP;
+
+                    if (p_objAdvSetting.chkBoxSetSMTP.Checked)
+                    {
+                        p_objAdvSetting.cmbBoxSMTPFormat.SelectedItem = m_objExpToOffice365.m_StrSMTPFormat;
+                        p_objAdvSetting.txtBoxDomainName.Text = m_objExpToOffice365.m_StrDomainName;
+                    }
+
+                    p_objAdvSetting.chkBoxFolderMapping.Checked = m_objExpToOffice365.m_ISFolderMapping;
+                    if (p_objAdvSetting.chkBoxFolderMapping.Checked)
+                    {
+                        p_objAdvSetting.objMapFoldDictionary = m_objExpToOffice365.objMapFoldDictionary;
+                        Dictionary<string, string>.KeyCollection keyColl = p_objAdvSetting.objMapFoldDictionary.Keys;
+                        foreach (string firstitem in keyColl)
+                        {
+                            p_objAdvSetting.cmbBoxFolderList.SelectedItem = firstitem;
+                            break;
+                        }
+                        string selectedItem = p_objAdvSetting.cmbBoxFolderList.SelectedItem.ToString();
+                        p_objAdvSetting.txtBoxChngFoldName.Text = p_objAdvSetting.objMapFoldDictionary[selectedItem];
+                    }
+
+                    p_objAdvSetting.txtBoxCSVFilePath.Text = m_objExpToOffice365.m_StrCSVFilePath;
+                    p_objAdvSetting.chkBoxIncldFold.Checked = m_objExpToOffice365.m_ISIncludeFoldList;
+                    if (p_objAdvSetting.chkBoxIncldFold.Checked)
+                    {
+                        p_objAdvSetting.dtGridVwIncdFold.Rows.Clear();
+                        foreach (string strFolder in m_objExpToOffice365.m_IncludeFoldList)
+                        {
+                            p_objAdvSetting.dtGridVwIncdFold.Rows.Add(new object[] { strFolder });
+                        }
+                    }
+
+                }
+            }
+            catch (Exception p_objExp)
+            {
+                m_objLogFile.Error(CLASS_NAME + "->" + "ResetAdvSettingOptions(): ", p_objExp);
+            }
+        }
+
+        public void SetMailFilter()
+        {            
+            
+            try
+            {
+                MailFilters objMailFilter = new MailFilters();
+
+                if (m_objExpToOffice365.m_ISEmailFilter)
+                {
+                    objMailFilter.chkBoxIncldDate.Checked = true;
+                    objMailFilter.dtEmailFrom.Value = m_objExpToOffice365.EmailFrom;
+                    objMailFilter.dtEmailTo.Value = m_objExpToOffice365.EmailTo;
+                }
+                objMailFilter.ShowDialog();
+
+                if (objMailFilter.ISFilterApplied)
+                {
+                    if (objMailFilter.chkBoxIncldDate.Checked)
+                    {
+                        m_objExpToOffice365.m_ISEmailFilter = true;
+                        m_objExpToOffice365.EmailFrom = objMailFilter.EmailFrom;
+                        m_objExpToOffice365.EmailTo = objMailFilter.EmailTo;
+                    }
+                    else
+                    {
+                        m_objExpToOffice365.m_ISEmailFilter = false;
+                    }
+                }
+                if (!m_objExpToOffice365.m_ISEmailFilter)
+                {
+                    m_objExpToOffice365.rdBtnMailFilters.Checked = false;
+                }
+            }
+            catch (Exception p_objExp)
+            {
+                m_objLogFile.Error(CLASS_NAME + "->" + "btnMailFilter_Click(): ", p_objExp);
+            }
+        }
+        public void SetCalFilter()
+        {
+            CalendarFilters objCalFilter = null;
+            try
+            {
+                objCalFilter = new CalendarFilters();
+
+                if (m_objExpToOffice365.m_ISCalFilter)
+                {
+                    objCalFilter.chkBoxIncldDate.Checked = true;
+                    objCalFilter.dtFrom.Value = m_objExpToOffice365.CalFrom;
+                    objCalFilter.dtTo.Value = m_objExpToOffice365.CalTo;
+                }
+                objCalFilter.ShowDialog();
+
+                if (objCalFilter.ISFilterApplied)
+                {
+                    if (objCalFilter.chkBoxIncldDate.Checked)
+                    {
+                        m_objExpToOffice365.m_ISCalFilter = true;
+                        m_objExpToOffice365.CalFrom = objCalFilter.dtFrom.Value;
+                        m_objExpToOffice365.CalTo = objCalFilter.dtTo.Value;
+                    }
+                    else
+                    {
+                        m_objExpToOffice365.m_ISCalFilter = false;
+                    }
+                }
+                if (!m_objExpToOffice365.m_ISCalFilter)
+                {
+                    m_objExpToOffice365.rdBtnCalFilters.Checked = false;
+                }
+            }
+            catch (Exception p_objExp)
+            {
+                m_objLogFile.Error(CLASS_NAME + "->" + "btnCalFilter_Click(): ", p_objExp);
+            }
+        }
+
+        public void SetTaskFilter()
+        {
+            try
+            {
+                TaskFilter objTaskFilter = new TaskFilter();
+                if (m_objExpToOffice365.m_ISTaskFilter)
+                {
+                    objTaskFilter.chkIncldDate.Checked = true;
+                    objTaskFilter.dtFrom.Value = m_objExpToOffice365.TaskFrom;
+                    objTaskFilter.dtTo.Value = m_objExpToOffice365.TaskTo;
+                }
+                objTaskFilter.ShowDialog();
+
+                if (objTaskFilter.ISFilterApplied)
+                {
+                    if (objTaskFilter.chkIncldDate.Checked)
+                    {
+                        m_objExpToOffice365.m_ISTaskFilter = true;
+                        m_objExpToOffice365.TaskFrom = objTaskFilter.dtFrom.Value;
+                        m_objExpToOffice365.TaskTo = objTaskFilter.dtTo.Value;
+                    }
+                    else
+                    {
+                        m_objExpToOffice365.m_ISTaskFilter = false;
+                    }
+                }
+                if (!m_objExpToOffice365.m_ISTaskFilter)
+                {
+                    m_objExpToOffice365.rdBtnTaskFilters.Checked = false;
+                }
+            }
+            catch (Exception p_objExp)
+            {
+                m_objLogFile.Error(CLASS_NAME + "->" + "btnTaskFilter_Click(): ", p_objExp);
+            }
+        }
+        public void SetJournalFilter()
+        {
+            try
+            {
+                JournalFilters objJournalFilter = new JournalFilters();
+                if (m_objExpToOffice365.m_ISJournalFilter)
+                {
+                    objJournalFilter.chkIncldDate.Checked = true;
+                    objJournalFilter.dtFrom.Value = m_objExpToOffice365.JournalFrom;
+                    objJournalFilter.dtTo.Value = m_objExpToOffice365.JournalTo;
+                }
+                objJournalFilter.ShowDialog();
+
+                if (objJournalFilter.ISFilterApplied)
+                {
+                    if (objJournalFilter.chkIncldDate.Checked)
+                    {
+                        m_objExpToOffice365.m_ISJournalFilter = true;
+                        m_objExpToOffice365.JournalFrom = objJournalFilter.dtFrom.Value;
+                        m_objExpToOffice365.JournalTo = objJournalFilter.dtTo.Value;
+                    }
+                    else
+                    {
+                        m_objExpToOffice365.m_ISJournalFilter = false;
+                    }
+                }
+                if (!m_objExpToOffice365.m_ISJournalFilter)
+                {
+                    m_objExpToOffice365.rdBtnJournalFilters.Checked = false;
+                }
+            }
+            catch (Exception p_objExp)
+            {
+                m_objLogFile.Error(CLASS_NAME + "->" + "btnJournalFilter_Click()", p_objExp);
+            }
+        }
+        public void SetContFilter()
+        {
+            DupContactsFields objContFilter = new DupContactsFields();
+            try
+            {
+                if (m_objExpToOffice365.m_ISDupContFields)
+                {                    
+                    objContFilter.chkBoxFullName.Checked = false;
+                    objContFilter.chkBoxMailAddr.Checked = false;
+                    objContFilter.chkBoxMobileNo.Checked = false;
+                    foreach (string Key in m_objExpToOffice365.m_objDupContFields)
+                    {
+                        if (Key == "FullName")
+                        {
+                            objContFilter.chkBoxFullName.Checked = true;
+                        }
+                        if (Key == "Email1Address")
+                        {
+                            objContFilter.chkBoxMailAddr.Checked = true;
+                        }
+                        if (Key == "MobileTelephoneNumber")
+                        {
+                            objContFilter.chkBoxMobileNo.Checked = true;
+                        }
+                        if (Key == "JobTitle")
+                        {
+                            objContFilter.chkBoxJobTitle.Checked = true;
+                        }
+                        if (Key == "BusinessAddress")
+                        {
+                            objContFilter.chkBusinessAddr.Checked = true;
+                        }
+                        if (Key == "HomeTelephoneNumber")
+                        {
+                            objContFilter.chkBoxHomePhNo.Checked = true;
+                        }
+                        if (Key == "Location")
+                        {
+                            objContFilter.chkBoxLocation.Checked = true;
+                        }
+                        if (Key == "Categories")
+                        {
+                            objContFilter.chkBoxCategories.Checked = true;
+                        }
+                        if (Key == "CompanyName")
+                        {
+                            objContFilter.chkBoxCompany.Checked = true;
+                        }
+                        if (Key == "Birthday")
+                        {
+                            objContFilter.chkBoxBirthDay.Checked = true;
+                        }
+                        if (Key == "BusinessFaxNumber")
+                        {
+                            objContFilter.chkBoxBussinessFaxNo.Checked = true;
+                        }
+                        if (Key == "BusinessTelephoneNumber")
+                        {
+                            objContFilter.chkBoxBussinessPhNo.Checked = true;
+                        }
+                    }
+                }
+                objContFilter.ShowDialog();
+
+                if (objContFilter.ISFilterApplied)
+                {   
+                    m_objExpToOffice365.m_ISDupContFields = true;
+                    m_objExpToOffice365.m_objDupContFields = objContFilter.m_objArrList;           
+                }
+                if (m_objExpToOffice365.m_objDupContFields.Count == 0)
+                {
+                    m_objExpToOffice365.m_ISDupContFields = false;
+                    m_objExpToOffice365.chkBoxExcldDupContacts.Checked = false;
+                }
+            }
+            catch (Exception p_objExp)
+            {
+                m_objLogFile.Error(CLASS_NAME + "->" + "btnContFilter_Click(): ", p_objExp);
+            }
+        }
+
+    }
+}
