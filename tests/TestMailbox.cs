@@ -20,6 +20,7 @@ namespace MailMigrationWizard.Tests
         public readonly List<int> MailCounts = new List<int>();
         public readonly List<int> Percentages = new List<int>();
         public float SizeInMB = -1;
+        public int PaddingLength = 1000;
 
         public TestMailbox()
         {
@@ -38,11 +39,20 @@ namespace MailMigrationWizard.Tests
                 objBuilder.Append("From sender@example.com Mon Jan  1 00:00:00 " + p_iArrYears[i] + "\n");
                 objBuilder.Append("From: sender@example.com\nTo: user@example.com\nSubject: Subject " + (i + 1) + "\n");
                 objBuilder.Append("Date: Tue, 15 Jan " + p_iArrYears[i] + " 10:00:00 +0000\nMessage-Id: <" + (i + 1) + "@example.com>\n\n");
-                objBuilder.Append(i == 0 ? ">From here on the body.\nLine two.\n\n" : "Body " + (i + 1) + ".\n" + new string('x', 1000) + "\n\n");
+                objBuilder.Append(i == 0 ? ">From here on the body.\nLine two.\n\n" : "Body " + (i + 1) + ".\n" + Padding(i) + "\n\n");
             }
             string strPath = Path.Combine(Folder, p_strName);
             File.WriteAllText(strPath, objBuilder.ToString());
             return strPath;
+        }
+
+        private string Padding(int p_iSeed)
+        {
+            Random objRandom = new Random(p_iSeed);
+            StringBuilder objBuilder = new StringBuilder();
+            for (int i = 1; i <= PaddingLength; i++)
+                objBuilder.Append(i % 76 == 0 ? '\n' : (char)('a' + objRandom.Next(26)));
+            return objBuilder.ToString();
         }
 
         public static FilterOptions AllMail()
