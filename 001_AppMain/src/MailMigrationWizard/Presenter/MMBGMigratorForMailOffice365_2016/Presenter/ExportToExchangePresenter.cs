@@ -92,8 +92,8 @@ namespace MailMigrationWizard.Presenter
 
                         foreach (DataGridViewRow objRow in settings.dtGridVwIncdFold.Rows)
                         {
-                            if (objRow.Cells["IncludeFolderList"].Value != null && !string.IsNullOrEmpty(objRow.Cells["IncludeFolderList"].Value.ToString()))
-                                this.m_objExchView.m_IncludeFoldList.Add((objRow.Cells["IncludeFolderList"].Value.ToString().Trim()));
+                            if (objRow.Cells["IncludeFolders"].Value != null && !string.IsNullOrEmpty(objRow.Cells["IncludeFolders"].Value.ToString()))
+                                this.m_objExchView.m_IncludeFoldList.Add((objRow.Cells["IncludeFolders"].Value.ToString().Trim()));
                         }
                     }
                     else
