@@ -116,7 +116,7 @@ namespace MailMigrationWizard.Tests
             string strClass, strDll;
             objWriterMgr.GetClassNameFromWriterXMLFile("mbox", out strClass, out strDll);
             Assert.Equal("TORTEZA.Writer.MBOXWriter", strClass);
-            Assert.Equal("MailMigrationWizard.dll", strDll);
+            Assert.Equal("MailMigrationWizard.exe", strDll);
             objWriterMgr.GetClassNameFromWriterXMLFile("MBOX", out strClass, out strDll, "Exchange_Server_2003");
             Assert.Equal("", strClass);
         }

@@ -7,7 +7,6 @@ using MailMigrationWizard.View;
 using SysFramework.Tools;
 using log4net;
 using System.Collections;
-using WriterCommon;
 
 namespace MailMigrationWizard.Presenter
 {

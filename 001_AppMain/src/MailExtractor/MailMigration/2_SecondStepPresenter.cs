@@ -10,7 +10,6 @@ using System.Runtime.InteropServices;
 using SysFramework.Tools;
 using MailMigrationWizard.Classes;
 using TORTEZA.ADExchangeManager;
-using TORTEZA.DominoManager;
 using TORTEZA.Writer.SysWriterCommon;
 #endregion
 
@@ -357,7 +356,7 @@ namespace MailMigrationWizard.Presenter
         /// <summary>
         /// this function will create the export report and save it in CSV
         /// </summary>
-        private void CreateExportReport()
+        internal void CreateExportReport()
         {
             const string METHOD_NAME = "CreateExportReport";
             string strFileName = "";

@@ -21,6 +21,7 @@ namespace MailMigrationWizard
                 {
                     string p_sourcepath = args[0];
                     string p_FolderType = args[1];
+                    ResourceFile.ResourceStrManager = new SYSLocalLibrary.ClassResourceManager();
                     if (CheckIfAppRunning())
                     {
                         SysUtil.ShowAlert(MessageClass.strAppName, "Another instance of " + MessageClass.strAppName + " is already running. Please close the previous instance and try it again.", Choice.OK, IconType.Information);
