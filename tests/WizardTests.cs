@@ -1,0 +1,159 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using MailMigrationWizard.View;
+using Xunit;
+
+namespace MailMigrationWizard.Tests
+{
+    public class WizardTests
+    {
+        private readonly DialogDriver m_objDriver = new DialogDriver();
+        private readonly TestMailbox m_objBox = new TestMailbox();
+
+        private static Button NextButton(MainForm p_objForm)
+        {
+            return p_objForm.btnNext;
+        }
+
+        /// <summary>
+        /// Goes on from the options page and pumps messages until the export thread ends.
+        /// </summary>
+        private static void Export(MainForm p_objForm)
+        {
+            NextButton(p_objForm).PerformClick();
+            while (p_objForm.m_objSecondStep.m_objExportThread != null && p_objForm.m_objSecondStep.m_objExportThread.IsAlive)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+            Application.DoEvents();
+        }
+
+        private static DataGridViewRow ReportRow(MainForm p_objForm)
+        {
+            return p_objForm.m_objSecondStep.m_objExpReport.dtGrdVwFinalReport.Rows.Cast<DataGridViewRow>().Single();
+        }
+
+        [Fact]
+        public void FullRunsToMboxAndPSTShowTheirReport()
+        {
+            string strSource = m_objBox.MakeMbox("Inbox.mbx", 2019, 2020, 2021);
+            MainForm objForm = new MainForm(strSource, "nsf");
+            objForm.Show();
+            m_objDriver.Run(() =>
+            {
+                objForm.m_rdBtnTargets[1].Checked = true;
+                NextButton(objForm).PerformClick();
+                objForm.m_objExportToPST.txtDestPath.Text = m_objBox.Dest;
+                Export(objForm);
+            }, m_objDriver.Note, m_objDriver.Note);
+            DataGridViewRow objRow = ReportRow(objForm);
+            Assert.Equal(3, objRow.Cells["FinalRepMails"].Value);
+            Assert.EndsWith(" MB", (string)objRow.Cells["FinalRepSize"].Value);
+            Assert.StartsWith("00 hrs: 00 mins:", (string)objRow.Cells["FinalRepDuration"].Value);
+            Assert.Equal("Completed", objRow.Cells["FinalReportStatus"].Value);
+            Assert.Equal(100, objForm.m_objSecondStep.m_objExpReport.FinalProgress.Value);
+            Assert.Equal("100 %", objForm.m_objSecondStep.m_objExpReport.lblPercent.Text);
+            Assert.Equal(3, TestMailbox.ReadMbox(Path.Combine(m_objBox.Dest, "Inbox", "Inbox.mbox")).Count);
+
+            m_objDriver.Run(() => objForm.m_objSecondStep.btnSaveReport.PerformClick(), m_objDriver.Note);
+            string strReport = Directory.GetFiles(m_objBox.Dest, "Export_Report_*.csv").Single();
+            Assert.StartsWith(strSource + ",3,0,0,0,0,", File.ReadAllLines(strReport)[1]);
+            Assert.EndsWith(",Completed", File.ReadAllLines(strReport)[1]);
+
+            m_objDriver.Run(() =>
+            {
+                objForm.m_objSecondStep.btnOk.PerformClick();
+                objForm.m_rdBtnTargets[0].Checked = true;
+                NextButton(objForm).PerformClick();
+                Export(objForm);
+            }, m_objDriver.Answer(DialogResult.Yes), m_objDriver.Note, m_objDriver.Note);
+            Assert.Equal("Completed", ReportRow(objForm).Cells["FinalReportStatus"].Value);
+            Assert.True(File.Exists(Path.Combine(m_objBox.Dest, "Inbox.pst")));
+
+            m_objDriver.Run(() => objForm.m_objSecondStep.btnOk.PerformClick(), m_objDriver.Answer(DialogResult.No));
+            Assert.True(objForm.IsDisposed);
+            Assert.Equal(new[] { ResourceFile.DEMO_VERSION_LIMITATION, ResourceFile.MIGRATION_COMPLETED_SUCCESSFULLY, ResourceFile.REPORT_SAVED_SUCCESSFULLY,
+                ResourceFile.EXPORT_MORE_NSF_FILES, ResourceFile.DEMO_VERSION_LIMITATION, ResourceFile.MIGRATION_COMPLETED_SUCCESSFULLY, ResourceFile.EXPORT_MORE_NSF_FILES }, m_objDriver.Messages);
+        }
+
+        [Fact]
+        public void StopAsksAndMarksTheRowStopped()
+        {
+            MainForm objForm = new MainForm(m_objBox.MakeMbox("Inbox.mbx", 2019, 2020), "NSF");
+            objForm.Show();
+            DataGridView objGrid = objForm.m_objSecondStep.m_objExpReport.dtGrdVwFinalReport;
+            objGrid.CellValueChanged += (s, e) =>
+            {
+                if (objGrid.Columns[e.ColumnIndex].Name == "FinalReportStatus" && "Exporting".Equals(objGrid[e.ColumnIndex, e.RowIndex].Value))
+                    objForm.m_objSecondStep.btnStop.PerformClick();
+            };
+            m_objDriver.Run(() =>
+            {
+                objForm.m_rdBtnTargets[1].Checked = true;
+                NextButton(objForm).PerformClick();
+                objForm.m_objExportToPST.txtDestPath.Text = m_objBox.Dest;
+                Export(objForm);
+            }, m_objDriver.Note, m_objDriver.Answer(DialogResult.Yes));
+            Assert.Equal("Stopped", ReportRow(objForm).Cells["FinalReportStatus"].Value);
+            Assert.True(objForm.m_objSecondStep.btnOk.Enabled);
+            Assert.Equal(new[] { ResourceFile.DEMO_VERSION_LIMITATION, ResourceFile.STOP_EXPORTING_PROCESS }, m_objDriver.Messages);
+            objForm.Close();
+        }
+
+        [Fact]
+        public void DeletedSourceEndsWithTheRowInError()
+        {
+            string strSource = m_objBox.MakeMbox("Inbox.mbx", 2019);
+            MainForm objForm = new MainForm(strSource, "NSF");
+            objForm.Show();
+            File.Delete(strSource);
+            m_objDriver.Run(() =>
+            {
+                NextButton(objForm).PerformClick();
+                objForm.m_objExportToPST.txtDestPath.Text = m_objBox.Dest;
+                Export(objForm);
+            }, m_objDriver.Note, m_objDriver.Note);
+            Assert.Equal("Error", ReportRow(objForm).Cells["FinalReportStatus"].Value);
+            Assert.Equal(new[] { ResourceFile.DEMO_VERSION_LIMITATION, ResourceFile.UNABLE_TO_EXPORT_NSF_FILES }, m_objDriver.Messages);
+            objForm.Close();
+        }
+
+        [Fact]
+        public void SourceListNeedsAFileAndOffice365NeedsAPassword()
+        {
+            MainForm objForm = new MainForm(m_objBox.MakeMbox("Inbox.mbx", 2019), "NSF");
+            objForm.Show();
+            Assert.True(objForm.m_objSourceView.btnRemove.Enabled);
+            objForm.m_objSourceView.NSFGridView.Rows[0].Selected = true;
+            objForm.m_objSourceView.btnRemove.PerformClick();
+            Assert.Equal(0, objForm.m_objSourceView.NSFGridView.Rows.Count);
+            Assert.False(objForm.m_objSourceView.btnRemove.Enabled);
+            m_objDriver.Run(() => NextButton(objForm).PerformClick(), m_objDriver.Note);
+
+            objForm.m_objSourceView.NSFGridView.Rows.Add(m_objBox.MakeMbox("Sent.mbx", 2019));
+            objForm.m_rdBtnTargets[2].Checked = true;
+            NextButton(objForm).PerformClick();
+            objForm.m_objExportToOffice365.m_objSelNSFDataTable.Rows[0]["UserId"] = "anna@contoso.com";
+            m_objDriver.Run(() => NextButton(objForm).PerformClick(), m_objDriver.Note);
+            Assert.Null(objForm.m_objSecondStep.m_objExportThread);
+            Assert.Equal(new[] { ResourceFile.SELECT_NSF_FILE, ResourceFile.ENTER_OFFICE365_CRED_TO_NSF }, m_objDriver.Messages);
+            objForm.Close();
+        }
+
+        [Fact]
+        public void ProgramExitsWithoutTwoArguments()
+        {
+            ProcessStartInfo objStart = new ProcessStartInfo("mono", "\"" + typeof(MainForm).Assembly.Location + "\" only-one");
+            objStart.UseShellExecute = false;
+            using (Process objProcess = Process.Start(objStart))
+            {
+                Assert.True(objProcess.WaitForExit(30000));
+                Assert.Equal(0, objProcess.ExitCode);
+            }
+        }
+    }
+}
