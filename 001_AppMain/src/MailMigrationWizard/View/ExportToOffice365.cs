@@ -13,9 +13,9 @@ namespace MailMigrationWizard.View
         private ExportToOffice365Presenter m_objPresenter;
         public CheckBox chkAdvOptions;
         public DataGridView dtGrdVwUsers = new DataGridView();
-        public CheckBox chkUserImpersonation = ViewLayout.NewCheckBox("Impersonate the users as administrator", false);
-        public TextBox txtAdminUserID = ViewLayout.NewTextBox(200);
-        public TextBox txtAdminPassword = ViewLayout.NewTextBox(140);
+        public CheckBox chkUserImpersonation = ViewLayout.NewCheckBox("Impersonate the users:", false);
+        public TextBox txtAdminUserID = ViewLayout.NewTextBox(150);
+        public TextBox txtAdminPassword = ViewLayout.NewTextBox(100);
 
         public ExportToOffice365()
         {
