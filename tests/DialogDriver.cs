@@ -32,6 +32,37 @@ namespace MailMigrationWizard.Tests
 
         public Action<Form> Note { get { return Answer(DialogResult.OK); } }
 
+        private static object Field(Type p_objType, string p_strName, object p_objFrom)
+        {
+            return p_objType.GetField(p_strName, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(p_objFrom);
+        }
+
+        /// <summary>
+        /// Types the paths into Mono's file dialog and opens them.
+        /// </summary>
+        public static Action<Form> ChooseFiles(params string[] p_strArrPaths)
+        {
+            return f =>
+            {
+                object objDialog = Field(f.GetType(), "owner", f);
+                ((ComboBox)Field(typeof(FileDialog), "fileNameComboBox", objDialog)).Text = p_strArrPaths.Length == 1 ? p_strArrPaths[0] : "\"" + string.Join("\" \"", p_strArrPaths) + "\"";
+                ((Button)Field(typeof(FileDialog), "openSaveButton", objDialog)).PerformClick();
+            };
+        }
+
+        /// <summary>
+        /// Chooses the folder in Mono's folder browser and presses OK.
+        /// </summary>
+        public static Action<Form> ChooseFolder(string p_strPath)
+        {
+            return f =>
+            {
+                object objDialog = Field(f.GetType(), "owner", f);
+                typeof(FolderBrowserDialog).GetField("selectedPath", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(objDialog, p_strPath);
+                ((Button)Field(typeof(FolderBrowserDialog), "okButton", objDialog)).PerformClick();
+            };
+        }
+
         /// <summary>
         /// Runs p_objCode on this thread and plays p_objSteps on the dialogs it opens; each step is
         /// posted to its dialog so that the dialogs it opens in turn are answered too.

@@ -123,24 +123,55 @@ namespace MailMigrationWizard.Tests
         }
 
         [Fact]
-        public void SourceListNeedsAFileAndOffice365NeedsAPassword()
+        public void SourceListAddsFilesAndFoldersAndRemovesThem()
+        {
+            string strFirst = m_objBox.MakeMbox("Inbox.mbx", 2019);
+            string strSecond = m_objBox.MakeMbox("Sent.mbx", 2019);
+            string strTree = Path.Combine(m_objBox.Folder, "Tree");
+            Directory.CreateDirectory(Path.Combine(strTree, "Sub"));
+            File.Copy(strFirst, Path.Combine(strTree, "Sub", "Archive"));
+            File.WriteAllText(Path.Combine(strTree, "Drafts.mbx"), "Return-Path: <a@example.com>\nFrom: a@example.com\n\nBody\n");
+            File.WriteAllText(Path.Combine(strTree, "Note.emlx"), "123\nFrom: a@example.com\n\nBody\n");
+            File.Copy(strFirst, Path.Combine(strTree, "Copy.eml"));
+            File.WriteAllText(Path.Combine(strTree, "Notes.txt"), "Not a mailbox, just some notes.\n");
+            MainForm objForm = new MainForm(strFirst, "NSF");
+            objForm.Show();
+            NSFSourceView objView = objForm.m_objSourceView;
+            Assert.Equal(strFirst, objView.NSFGridView.Rows[0].Cells[0].Value);
+
+            m_objDriver.Run(() => objView.btnAddFiles.PerformClick(), DialogDriver.ChooseFiles(strSecond));
+            m_objDriver.Run(() => objView.btnAddFiles.PerformClick(), DialogDriver.ChooseFiles(strSecond), m_objDriver.Note);
+            m_objDriver.Run(() => objView.btnAddFolder.PerformClick(), DialogDriver.ChooseFolder(strTree));
+            Assert.Equal(new[] { strFirst, strSecond, Path.Combine(strTree, "Drafts.mbx"), Path.Combine(strTree, "Note.emlx"), Path.Combine(strTree, "Sub", "Archive") },
+                objView.NSFGridView.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value).OrderBy(p => p, StringComparer.Ordinal));
+
+            m_objDriver.Run(() => objView.btnNamesFile.PerformClick(), DialogDriver.ChooseFiles(strSecond));
+            Assert.Equal(strSecond, MessageClass.strNamesFilePath);
+
+            objView.NSFGridView.ClearSelection();
+            objView.NSFGridView.Rows[1].Selected = true;
+            objView.btnRemove.PerformClick();
+            Assert.DoesNotContain(objView.NSFGridView.Rows.Cast<DataGridViewRow>(), r => (string)r.Cells[0].Value == strSecond);
+            objView.NSFGridView.SelectAll();
+            objView.btnRemove.PerformClick();
+            Assert.Equal(0, objView.NSFGridView.Rows.Count);
+            Assert.False(objView.btnRemove.Enabled);
+            m_objDriver.Run(() => NextButton(objForm).PerformClick(), m_objDriver.Note);
+            Assert.Equal(new[] { ResourceFile.NSF_FILE_ALREADY_ADDED, ResourceFile.SELECT_NSF_FILE }, m_objDriver.Messages);
+            objForm.Close();
+        }
+
+        [Fact]
+        public void Office365RunWithoutPasswordIsRefused()
         {
             MainForm objForm = new MainForm(m_objBox.MakeMbox("Inbox.mbx", 2019), "NSF");
             objForm.Show();
-            Assert.True(objForm.m_objSourceView.btnRemove.Enabled);
-            objForm.m_objSourceView.NSFGridView.Rows[0].Selected = true;
-            objForm.m_objSourceView.btnRemove.PerformClick();
-            Assert.Equal(0, objForm.m_objSourceView.NSFGridView.Rows.Count);
-            Assert.False(objForm.m_objSourceView.btnRemove.Enabled);
-            m_objDriver.Run(() => NextButton(objForm).PerformClick(), m_objDriver.Note);
-
-            objForm.m_objSourceView.NSFGridView.Rows.Add(m_objBox.MakeMbox("Sent.mbx", 2019));
             objForm.m_rdBtnTargets[2].Checked = true;
             NextButton(objForm).PerformClick();
             objForm.m_objExportToOffice365.m_objSelNSFDataTable.Rows[0]["UserId"] = "anna@contoso.com";
             m_objDriver.Run(() => NextButton(objForm).PerformClick(), m_objDriver.Note);
             Assert.Null(objForm.m_objSecondStep.m_objExportThread);
-            Assert.Equal(new[] { ResourceFile.SELECT_NSF_FILE, ResourceFile.ENTER_OFFICE365_CRED_TO_NSF }, m_objDriver.Messages);
+            Assert.Equal(new[] { ResourceFile.ENTER_OFFICE365_CRED_TO_NSF }, m_objDriver.Messages);
             objForm.Close();
         }
 
