@@ -81,6 +81,44 @@ namespace MailMigrationWizard.Tests
         }
 
         [Fact]
+        public void ExchangeAndImpersonatedOffice365RunsLandInTheirMailboxes()
+        {
+            string strServer = Path.Combine(Path.GetDirectoryName(typeof(MainForm).Assembly.Location), "Mailboxes");
+            string strExchange = Path.Combine(strServer, "exch.wizard.local", "fay@contoso.local", "Inbox");
+            string strOffice365 = Path.Combine(strServer, "outlook.office365.com", "gus@contoso.com", "Inbox");
+            foreach (string strFolder in new[] { strExchange, strOffice365 })
+                if (Directory.Exists(strFolder))
+                    Directory.Delete(strFolder, true);
+            MainForm objForm = new MainForm(m_objBox.MakeMbox("Inbox.mbx", 2019, 2020), "NSF");
+            objForm.Show();
+            m_objDriver.Run(() =>
+            {
+                objForm.m_rdBtnTargets[3].Checked = true;
+                NextButton(objForm).PerformClick();
+                ExportToExchange objExchange = objForm.m_objExportToExchange;
+                objExchange.cmbExchangeVersion.SelectedItem = "Exchange_Server_2010";
+                objExchange.txtServerName.Text = "exch.wizard.local";
+                objExchange.txtAdminUserID.Text = "administrator";
+                objExchange.txtAdminPassword.Text = "secret";
+                objExchange.m_objSelNSFDataTable.Rows[0]["UserId"] = "fay@contoso.local";
+                Export(objForm);
+                objForm.m_objSecondStep.btnOk.PerformClick();
+                objForm.m_rdBtnTargets[2].Checked = true;
+                NextButton(objForm).PerformClick();
+                ExportToOffice365 objOffice365 = objForm.m_objExportToOffice365;
+                objOffice365.m_objSelNSFDataTable.Rows[0]["UserId"] = "gus@contoso.com";
+                objOffice365.chkUserImpersonation.Checked = true;
+                objOffice365.txtAdminUserID.Text = "admin@contoso.com";
+                objOffice365.txtAdminPassword.Text = "secret";
+                Export(objForm);
+            }, m_objDriver.Note, m_objDriver.Note, m_objDriver.Answer(DialogResult.Yes), m_objDriver.Note, m_objDriver.Note);
+            Assert.Equal(2, Directory.GetFiles(strExchange, "*.eml").Length);
+            Assert.Equal(2, Directory.GetFiles(strOffice365, "*.eml").Length);
+            Assert.Equal(ResourceFile.MIGRATION_COMPLETED_SUCCESSFULLY, m_objDriver.Messages.Last());
+            objForm.Close();
+        }
+
+        [Fact]
         public void StopAsksAndMarksTheRowStopped()
         {
             MainForm objForm = new MainForm(m_objBox.MakeMbox("Inbox.mbx", 2019, 2020), "NSF");
