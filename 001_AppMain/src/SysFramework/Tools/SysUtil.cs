@@ -15,12 +15,16 @@ namespace SysFramework.Tools
 
         /// <summary>
         /// Shows a message box with the given title, text, buttons and icon and returns the user's answer.
+        /// Called from a worker thread, it shows the box on the thread of the program's window.
         /// </summary>
         public static DialogResult ShowAlert(string p_strTitle, string p_strText, Choice p_objChoice, IconType p_objIconType)
         {
             DialogResult objResult = DialogResult.None;
             try
             {
+                Form objWindow = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
+                if (objWindow != null && objWindow.InvokeRequired)
+                    return (DialogResult)objWindow.Invoke(new Func<DialogResult>(() => ShowAlert(p_strTitle, p_strText, p_objChoice, p_objIconType)));
                 MessageBoxButtons objButtons = p_objChoice == Choice.YesNo ? MessageBoxButtons.YesNo : MessageBoxButtons.OK;
                 MessageBoxIcon objIcon = MessageBoxIcon.Information;
                 if (p_objIconType == IconType.Error)
