@@ -13,17 +13,12 @@ namespace MailMigrationWizard.Tests
         private readonly DialogDriver m_objDriver = new DialogDriver();
         private readonly TestMailbox m_objBox = new TestMailbox();
 
-        private static Button NextButton(MainForm p_objForm)
-        {
-            return p_objForm.btnNext;
-        }
-
         /// <summary>
         /// Goes on from the options page and pumps messages until the export thread ends.
         /// </summary>
         private static void Export(MainForm p_objForm)
         {
-            NextButton(p_objForm).PerformClick();
+            p_objForm.btnNext.PerformClick();
             while (p_objForm.m_objSecondStep.m_objExportThread != null && p_objForm.m_objSecondStep.m_objExportThread.IsAlive)
             {
                 Application.DoEvents();
@@ -46,7 +41,7 @@ namespace MailMigrationWizard.Tests
             m_objDriver.Run(() =>
             {
                 objForm.m_rdBtnTargets[1].Checked = true;
-                NextButton(objForm).PerformClick();
+                objForm.btnNext.PerformClick();
                 objForm.m_objExportToPST.txtDestPath.Text = m_objBox.Dest;
                 Export(objForm);
             }, m_objDriver.Note, m_objDriver.Note);
@@ -68,7 +63,7 @@ namespace MailMigrationWizard.Tests
             {
                 objForm.m_objSecondStep.btnOk.PerformClick();
                 objForm.m_rdBtnTargets[0].Checked = true;
-                NextButton(objForm).PerformClick();
+                objForm.btnNext.PerformClick();
                 Export(objForm);
             }, m_objDriver.Answer(DialogResult.Yes), m_objDriver.Note, m_objDriver.Note);
             Assert.Equal("Completed", ReportRow(objForm).Cells["FinalReportStatus"].Value);
@@ -94,7 +89,7 @@ namespace MailMigrationWizard.Tests
             m_objDriver.Run(() =>
             {
                 objForm.m_rdBtnTargets[3].Checked = true;
-                NextButton(objForm).PerformClick();
+                objForm.btnNext.PerformClick();
                 ExportToExchange objExchange = objForm.m_objExportToExchange;
                 objExchange.cmbExchangeVersion.SelectedItem = "Exchange_Server_2010";
                 objExchange.txtServerName.Text = "exch.wizard.local";
@@ -104,7 +99,7 @@ namespace MailMigrationWizard.Tests
                 Export(objForm);
                 objForm.m_objSecondStep.btnOk.PerformClick();
                 objForm.m_rdBtnTargets[2].Checked = true;
-                NextButton(objForm).PerformClick();
+                objForm.btnNext.PerformClick();
                 ExportToOffice365 objOffice365 = objForm.m_objExportToOffice365;
                 objOffice365.m_objSelNSFDataTable.Rows[0]["UserId"] = "gus@contoso.com";
                 objOffice365.chkUserImpersonation.Checked = true;
@@ -132,7 +127,7 @@ namespace MailMigrationWizard.Tests
             m_objDriver.Run(() =>
             {
                 objForm.m_rdBtnTargets[1].Checked = true;
-                NextButton(objForm).PerformClick();
+                objForm.btnNext.PerformClick();
                 objForm.m_objExportToPST.txtDestPath.Text = m_objBox.Dest;
                 Export(objForm);
             }, m_objDriver.Note, m_objDriver.Answer(DialogResult.Yes));
@@ -151,7 +146,7 @@ namespace MailMigrationWizard.Tests
             File.Delete(strSource);
             m_objDriver.Run(() =>
             {
-                NextButton(objForm).PerformClick();
+                objForm.btnNext.PerformClick();
                 objForm.m_objExportToPST.txtDestPath.Text = m_objBox.Dest;
                 Export(objForm);
             }, m_objDriver.Note, m_objDriver.Note);
@@ -194,7 +189,7 @@ namespace MailMigrationWizard.Tests
             objView.btnRemove.PerformClick();
             Assert.Equal(0, objView.NSFGridView.Rows.Count);
             Assert.False(objView.btnRemove.Enabled);
-            m_objDriver.Run(() => NextButton(objForm).PerformClick(), m_objDriver.Note);
+            m_objDriver.Run(() => objForm.btnNext.PerformClick(), m_objDriver.Note);
             Assert.Equal(new[] { ResourceFile.NSF_FILE_ALREADY_ADDED, ResourceFile.SELECT_NSF_FILE }, m_objDriver.Messages);
             objForm.Close();
         }
@@ -205,9 +200,9 @@ namespace MailMigrationWizard.Tests
             MainForm objForm = new MainForm(m_objBox.MakeMbox("Inbox.mbx", 2019), "NSF");
             objForm.Show();
             objForm.m_rdBtnTargets[2].Checked = true;
-            NextButton(objForm).PerformClick();
+            objForm.btnNext.PerformClick();
             objForm.m_objExportToOffice365.m_objSelNSFDataTable.Rows[0]["UserId"] = "anna@contoso.com";
-            m_objDriver.Run(() => NextButton(objForm).PerformClick(), m_objDriver.Note);
+            m_objDriver.Run(() => objForm.btnNext.PerformClick(), m_objDriver.Note);
             Assert.Null(objForm.m_objSecondStep.m_objExportThread);
             Assert.Equal(new[] { ResourceFile.ENTER_OFFICE365_CRED_TO_NSF }, m_objDriver.Messages);
             objForm.Close();

@@ -14,7 +14,7 @@ namespace TORTEZA.Writer
     public class ExchangeWriter : IWriter
     {
         private const string CLASS_NAME = "ExchangeWriter";
-        protected static ILog m_objLogFile = LogManager.GetLogger("ExchangeWriter");
+        private static ILog m_objLogFile = LogManager.GetLogger("ExchangeWriter");
         private Service m_objService;
 
         public event ExportDriveFull OnExportDriveFull;
