@@ -27,6 +27,16 @@ namespace MailMigrationWizard.Tests
             Application.DoEvents();
         }
 
+        /// <summary>
+        /// Types p_strText into the grid's cell as a user does; the row stays current.
+        /// </summary>
+        private static void TypeIntoCell(DataGridView p_objGrid, string p_strColumn, string p_strText)
+        {
+            p_objGrid.CurrentCell = p_objGrid[p_strColumn, 0];
+            p_objGrid.BeginEdit(true);
+            p_objGrid.EditingControl.Text = p_strText;
+        }
+
         private static DataGridViewRow ReportRow(MainForm p_objForm)
         {
             return p_objForm.m_objSecondStep.m_objExpReport.dtGrdVwFinalReport.Rows.Cast<DataGridViewRow>().Single();
@@ -76,7 +86,7 @@ namespace MailMigrationWizard.Tests
         }
 
         [Fact]
-        public void ExchangeAndImpersonatedOffice365RunsLandInTheirMailboxes()
+        public void ExchangeAndOffice365RunsTypedIntoTheGridsLandInTheirMailboxes()
         {
             string strServer = Path.Combine(Path.GetDirectoryName(typeof(MainForm).Assembly.Location), "Mailboxes");
             string strExchange = Path.Combine(strServer, "exch.wizard.local", "fay@contoso.local", "Inbox");
@@ -95,16 +105,14 @@ namespace MailMigrationWizard.Tests
                 objExchange.txtServerName.Text = "exch.wizard.local";
                 objExchange.txtAdminUserID.Text = "administrator";
                 objExchange.txtAdminPassword.Text = "secret";
-                objExchange.m_objSelNSFDataTable.Rows[0]["UserId"] = "fay@contoso.local";
+                TypeIntoCell(objExchange.dtGrdVwMailboxes, "UserId", "fay@contoso.local");
                 Export(objForm);
                 objForm.m_objSecondStep.btnOk.PerformClick();
                 objForm.m_rdBtnTargets[2].Checked = true;
                 objForm.btnNext.PerformClick();
                 ExportToOffice365 objOffice365 = objForm.m_objExportToOffice365;
-                objOffice365.m_objSelNSFDataTable.Rows[0]["UserId"] = "gus@contoso.com";
-                objOffice365.chkUserImpersonation.Checked = true;
-                objOffice365.txtAdminUserID.Text = "admin@contoso.com";
-                objOffice365.txtAdminPassword.Text = "secret";
+                TypeIntoCell(objOffice365.dtGrdVwUsers, "UserId", "gus@contoso.com");
+                TypeIntoCell(objOffice365.dtGrdVwUsers, "Password", "secret");
                 Export(objForm);
             }, m_objDriver.Note, m_objDriver.Note, m_objDriver.Answer(DialogResult.Yes), m_objDriver.Note, m_objDriver.Note);
             Assert.Equal(2, Directory.GetFiles(strExchange, "*.eml").Length);
@@ -201,7 +209,7 @@ namespace MailMigrationWizard.Tests
             objForm.Show();
             objForm.m_rdBtnTargets[2].Checked = true;
             objForm.btnNext.PerformClick();
-            objForm.m_objExportToOffice365.m_objSelNSFDataTable.Rows[0]["UserId"] = "anna@contoso.com";
+            TypeIntoCell(objForm.m_objExportToOffice365.dtGrdVwUsers, "UserId", "anna@contoso.com");
             m_objDriver.Run(() => objForm.btnNext.PerformClick(), m_objDriver.Note);
             Assert.Null(objForm.m_objSecondStep.m_objExportThread);
             Assert.Equal(new[] { ResourceFile.ENTER_OFFICE365_CRED_TO_NSF }, m_objDriver.Messages);

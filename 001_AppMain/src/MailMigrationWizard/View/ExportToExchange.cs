@@ -43,6 +43,7 @@ namespace MailMigrationWizard.View
         protected override string GetInvalidInputMessage()
         {
             dtGrdVwMailboxes.EndEdit();
+            BindingContext[m_objSelNSFDataTable].EndCurrentEdit();
             if (cmbExchangeVersion.SelectedIndex < 0)
                 return ResourceFile.SELECT_EXCHANGE_VERSION;
             bool bNeedsServer = cmbExchangeVersion.Text != ExchangeVer.Exchange_Server_2003.ToString();

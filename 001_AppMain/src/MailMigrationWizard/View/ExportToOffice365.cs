@@ -35,6 +35,7 @@ namespace MailMigrationWizard.View
         protected override string GetInvalidInputMessage()
         {
             dtGrdVwUsers.EndEdit();
+            BindingContext[m_objSelNSFDataTable].EndCurrentEdit();
             if (HasEmptyCell(m_objSelNSFDataTable, "UserId"))
                 return ResourceFile.ENTER_OFFICE365_USERID_TO_NSF;
             if (chkUserImpersonation.Checked && (txtAdminUserID.Text.Trim().Length == 0 || txtAdminPassword.Text.Length == 0))
