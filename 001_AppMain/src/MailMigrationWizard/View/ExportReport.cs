@@ -4,6 +4,7 @@ using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using log4net;
+using SysFramework.Tools;
 
 namespace MailMigrationWizard.View
 {
@@ -39,7 +40,7 @@ namespace MailMigrationWizard.View
         }
 
         /// <summary>
-        /// Saves the report grid, with its column titles, as a CSV file.
+        /// Saves the report grid, with its column titles, as a CSV file, and tells the user whether it was saved.
         /// </summary>
         public void exportToCSV(string p_strFilePath)
         {
@@ -65,10 +66,12 @@ namespace MailMigrationWizard.View
                 }
                 Directory.CreateDirectory(Path.GetDirectoryName(p_strFilePath));
                 File.WriteAllText(p_strFilePath, objBuilder.ToString());
+                SysUtil.ShowAlert(ResourceFile.APP_NAME, ResourceFile.REPORT_SAVED_SUCCESSFULLY, Choice.OK, IconType.Information);
             }
             catch (Exception ex)
             {
                 m_objLogFile.Error(CLASS_NAME + "->exportToCSV: ", ex);
+                SysUtil.ShowAlert(ResourceFile.APP_NAME, ex.Message, Choice.OK, IconType.Error);
             }
         }
     }

@@ -79,7 +79,6 @@ namespace MailMigrationWizard.View
         private void btnSaveReport_Click(object sender, EventArgs e)
         {
             m_objPresenter.CreateExportReport();
-            SysUtil.ShowAlert(ResourceFile.APP_NAME, ResourceFile.REPORT_SAVED_SUCCESSFULLY, Choice.OK, IconType.Information);
         }
 
         private void btnOk_Click(object sender, EventArgs e)
