@@ -85,6 +85,32 @@ namespace MailMigrationWizard.Tests
         }
 
         [Fact]
+        public void AdvancedSettingsReadOnlyTheLastCSVAndReportOneThatCannotBeOpened()
+        {
+            string strFirst = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
+            string strSecond = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
+            File.WriteAllText(strFirst, "Name,Address\nAnna Smith,anna@contoso.com\n");
+            File.WriteAllText(strSecond, "Name,Address\nBob Jones,bob@contoso.com\n");
+            void ChooseBothCSVFiles(ExportOptionsView p_objView, CheckBox p_chkAdvanced)
+            {
+                foreach (string strCSV in new[] { strFirst, strSecond })
+                    m_objDriver.Run(() => { p_chkAdvanced.Checked = false; p_chkAdvanced.Checked = true; },
+                        f => { ((AdvanceSettings)f).txtBoxCSVFilePath.Text = strCSV; DialogDriver.Ok(f); });
+                Assert.Equal(new[] { "Bob Jones" }, p_objView.CSVDictionary.Keys);
+            }
+            ExportToPST objPST = new ExportToPST();
+            ChooseBothCSVFiles(objPST, objPST.chkAdvSettings);
+            ExportToExchange objExchange = new ExportToExchange();
+            ChooseBothCSVFiles(objExchange, objExchange.chkAdvOptions);
+
+            ExportToOffice365 objOffice365 = new ExportToOffice365();
+            using (new FileStream(strFirst, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                m_objDriver.Run(() => objOffice365.chkAdvOptions.Checked = true,
+                    f => { ((AdvanceSettings)f).txtBoxCSVFilePath.Text = strFirst; DialogDriver.Ok(f); }, m_objDriver.Note);
+            Assert.Equal(new[] { ResourceFile.INVALID_ADVANCE_SETTINGS }, m_objDriver.Messages);
+        }
+
+        [Fact]
         public void AdvancedSettingsRefuseWrongInputAndCancelUnchecksThem()
         {
             ExportToPST objView = new ExportToPST();

@@ -48,6 +48,9 @@ namespace MailMigrationWizard.Tests
             string strSource = m_objBox.MakeMbox("Inbox.mbx", 2019, 2020, 2021);
             MainForm objForm = new MainForm(strSource, "nsf");
             objForm.Show();
+            DataGridView objGrid = objForm.m_objSecondStep.m_objExpReport.dtGrdVwFinalReport;
+            bool bChangedOffItsThread = false;
+            objGrid.CellValueChanged += (s, e) => bChangedOffItsThread |= objGrid.InvokeRequired;
             m_objDriver.Run(() =>
             {
                 objForm.m_rdBtnTargets[1].Checked = true;
@@ -63,6 +66,7 @@ namespace MailMigrationWizard.Tests
             Assert.Equal(100, objForm.m_objSecondStep.m_objExpReport.FinalProgress.Value);
             Assert.Equal("100 %", objForm.m_objSecondStep.m_objExpReport.lblPercent.Text);
             Assert.Equal(3, TestMailbox.ReadMbox(Path.Combine(m_objBox.Dest, "Inbox", "Inbox.mbox")).Count);
+            Assert.False(bChangedOffItsThread);
 
             m_objDriver.Run(() => objForm.m_objSecondStep.btnSaveReport.PerformClick(), m_objDriver.Note);
             string strReport = Directory.GetFiles(m_objBox.Dest, "Export_Report_*.csv").Single();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Runtime.CompilerServices;
@@ -111,7 +112,7 @@ namespace MailMigrationWizard.Presenter
                  }
                  else
                  {
-                      files = Directory.GetFiles(pstFolder, "*.*", SearchOption.AllDirectories);
+                      files = GetReadableFiles(pstFolder);
                  }
 
                  foreach (String file in files)
@@ -134,6 +135,27 @@ namespace MailMigrationWizard.Presenter
              }
 
          }
+        /// <summary>
+        /// The files of the folder and of its subfolders, leaving out the subfolders that cannot be read.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private string[] GetReadableFiles(string p_strFolder)
+        {
+            List<string> objFiles = new List<string>(Directory.GetFiles(p_strFolder));
+            foreach (string strSubFolder in Directory.GetDirectories(p_strFolder))
+            {
+                try
+                {
+                    objFiles.AddRange(GetReadableFiles(strSubFolder));
+                }
+                catch (UnauthorizedAccessException ex)
+                {
+                    m_objLogFile.Error(CLASS_NAME + "->GetReadableFiles: " + strSubFolder, ex);
+                }
+            }
+            return objFiles.ToArray();
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool isValidEmlx(ref byte[] p_bytMailData, ref int p_iIndex)
         {
@@ -172,9 +194,9 @@ namespace MailMigrationWizard.Presenter
                     FileStream fsSourceFile = new FileStream(p_strSourceFile, FileMode.Open, FileAccess.Read);
                     BinaryReader brSourceFile = new BinaryReader(fsSourceFile);
                     byte[] bytMailData = brSourceFile.ReadBytes(15);
+                    fsSourceFile.Close();
                     int index = 0;
                     bIsMBOXFile = IsMBOXMarkerFound(ref bytMailData, ref index);
-                    fsSourceFile.Close();
                     fsSourceFile = null; 
                 }
             }

@@ -265,7 +265,7 @@ namespace MailMigrationWizard.Model
                                 //Check for version as well
                                 if (!string.IsNullOrEmpty(p_Version))
                                 {
-                                    if (objWriterXML.Attributes[RdrWriXMlAttributes.Name].Value.ToLower() == p_WriterName.ToLower() && objWriterXML.Attributes[RdrWriXMlAttributes.Version].Value.ToLower() == p_Version.ToLower())
+                                    if (objWriterXML.Attributes[RdrWriXMlAttributes.Name].Value.ToLower() == p_WriterName.ToLower() && objWriterXML.Attributes[RdrWriXMlAttributes.Version] != null && objWriterXML.Attributes[RdrWriXMlAttributes.Version].Value.ToLower() == p_Version.ToLower())
                                     {
                                         p_FactoryClassName = objWriterXML.Attributes[RdrWriXMlAttributes.ClassName].Value;
                                         p_DllName = objWriterXML.Attributes[RdrWriXMlAttributes.Dll].Value;

@@ -262,6 +262,11 @@ namespace MailMigrationWizard.Presenter
 
             try
             {
+                if (m_objScndStepView.InvokeRequired)
+                {
+                    m_objScndStepView.Invoke(new Model.Manager.UpdateFileRecord(f_objManager_eUpdateFileRecord), p_strFilePath, p_TimeInSeconds, p_SizeInMB);
+                    return;
+                }
                 foreach (DataGridViewRow rows in m_objScndStepView.m_objExpReport.dtGrdVwFinalReport.Rows)
                 {
                     if (rows.Cells["FinalRepFilePath"].Value.ToString() == p_strFilePath)
@@ -335,6 +340,11 @@ namespace MailMigrationWizard.Presenter
 
             try
             {
+                if (m_objScndStepView.InvokeRequired)
+                {
+                    m_objScndStepView.Invoke(new Model.Manager.UpdateCountDelegate(f_objManager_eUpdateCount), p_MailCount, p_ItemColName, p_SourceFilePath, p_TimeInSeconds);
+                    return;
+                }
                 foreach (DataGridViewRow rows in m_objScndStepView.m_objExpReport.dtGrdVwFinalReport.Rows)
                 {
                     if (rows.Cells["FinalRepFilePath"].Value.Equals(p_SourceFilePath))

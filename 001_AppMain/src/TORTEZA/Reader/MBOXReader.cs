@@ -102,6 +102,8 @@ namespace TORTEZA.Reader
             }
             catch (Exception ex)
             {
+                m_strErrorCondition = ex.Message;
+                m_iErrorCode = -1;
                 m_objLogFile.Error(CLASS_NAME + "->" + strMethodName + ": ", ex);
             }
         }

@@ -677,6 +677,7 @@ namespace MailMigrationWizard.Model
                 }
                 if (!InitializeWriter())
                 {
+                    m_objReaderMgr.ReleaseReader();
                     return;
                 }
                 CreateFolderReport();

@@ -6,6 +6,7 @@ using MailMigrationWizard.View;
 
 using System.Collections.Generic;
 using System.Windows.Forms;
+using SysFramework.Tools;
 
 
 using log4net;
@@ -98,6 +99,7 @@ namespace MailMigrationWizard.Presenter
                         m_objExpToOffice365.m_IncludeFoldList.Clear();
                     }
                 }
+                objAdvSetting.Dispose();
                 if (!m_objExpToOffice365.m_ISAdvSettings)
                 {
                     m_objExpToOffice365.chkAdvOptions.Checked = false;
@@ -105,22 +107,25 @@ namespace MailMigrationWizard.Presenter
             }
             catch (Exception exAdvSetting)
             {
+                m_objLogFile.Error(CLASS_NAME + "->" + "AdvSettings(): ", exAdvSetting);
+                SysUtil.ShowAlert(ResourceFile.APP_NAME, ResourceFile.INVALID_ADVANCE_SETTINGS, Choice.OK, IconType.Error);
             }
         }
 
         private void ReadCSVFile(string p_StrCSVPath)
         {
             string strCSVPath = p_StrCSVPath;
+            m_objExpToOffice365.CSVDictionary.Clear();
             StreamReader objCSVReader = new StreamReader(strCSVPath);
             string StrLine = objCSVReader.ReadLine();
             StrLine = objCSVReader.ReadLine();
             try
             {
-                while (!string.IsNullOrEmpty(StrLine))
+                while (StrLine != null)
                 {
                     string[] strArrTemp = StrLine.Split(new char[] { ',' });
-                    if (!string.IsNullOrEmpty(strArrTemp[0]) && !string.IsNullOrEmpty(strArrTemp[1]))
-                        m_objExpToOffice365.CSVDictionary.Add(strArrTemp[0], strArrTemp[1]);
+                    if (strArrTemp.Length > 1 && !string.IsNullOrEmpty(strArrTemp[0]) && !string.IsNullOrEmpty(strArrTemp[1]))
+                        m_objExpToOffice365.CSVDictionary[strArrTemp[0]] = strArrTemp[1];
                     StrLine = objCSVReader.ReadLine();
                 }
                 
@@ -164,8 +169,9 @@ namespace MailMigrationWizard.Presenter
                             p_objAdvSetting.cmbBoxFolderList.SelectedItem = firstitem;
                             break;
                         }
-                        string selectedItem = p_objAdvSetting.cmbBoxFolderList.SelectedItem.ToString();
-                        p_objAdvSetting.txtBoxChngFoldName.Text = p_objAdvSetting.objMapFoldDictionary[selectedItem];
+                        string selectedItem = Convert.ToString(p_objAdvSetting.cmbBoxFolderList.SelectedItem);
+                        if (p_objAdvSetting.objMapFoldDictionary.ContainsKey(selectedItem))
+                            p_objAdvSetting.txtBoxChngFoldName.Text = p_objAdvSetting.objMapFoldDictionary[selectedItem];
                     }
 
                     p_objAdvSetting.txtBoxCSVFilePath.Text = m_objExpToOffice365.m_StrCSVFilePath;
@@ -215,6 +221,7 @@ namespace MailMigrationWizard.Presenter
                         m_objExpToOffice365.m_ISEmailFilter = false;
                     }
                 }
+                objMailFilter.Dispose();
                 if (!m_objExpToOffice365.m_ISEmailFilter)
                 {
                     m_objExpToOffice365.rdBtnMailFilters.Checked = false;
@@ -253,6 +260,7 @@ namespace MailMigrationWizard.Presenter
                         m_objExpToOffice365.m_ISCalFilter = false;
                     }
                 }
+                objCalFilter.Dispose();
                 if (!m_objExpToOffice365.m_ISCalFilter)
                 {
                     m_objExpToOffice365.rdBtnCalFilters.Checked = false;
@@ -290,6 +298,7 @@ namespace MailMigrationWizard.Presenter
                         m_objExpToOffice365.m_ISTaskFilter = false;
                     }
                 }
+                objTaskFilter.Dispose();
                 if (!m_objExpToOffice365.m_ISTaskFilter)
                 {
                     m_objExpToOffice365.rdBtnTaskFilters.Checked = false;
@@ -326,6 +335,7 @@ namespace MailMigrationWizard.Presenter
                         m_objExpToOffice365.m_ISJournalFilter = false;
                     }
                 }
+                objJournalFilter.Dispose();
                 if (!m_objExpToOffice365.m_ISJournalFilter)
                 {
                     m_objExpToOffice365.rdBtnJournalFilters.Checked = false;
@@ -405,6 +415,7 @@ namespace MailMigrationWizard.Presenter
                     m_objExpToOffice365.m_ISDupContFields = true;
                     m_objExpToOffice365.m_objDupContFields = objContFilter.m_objArrList;           
                 }
+                objContFilter.Dispose();
                 if (m_objExpToOffice365.m_objDupContFields.Count == 0)
                 {
                     m_objExpToOffice365.m_ISDupContFields = false;

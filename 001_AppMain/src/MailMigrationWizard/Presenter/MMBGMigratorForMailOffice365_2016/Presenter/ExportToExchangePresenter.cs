@@ -8,6 +8,7 @@ namespace MailMigrationWizard.Presenter
     using System.Collections;
     using System.IO;
     using System.Windows.Forms;
+    using SysFramework.Tools;
 
     internal class ExportToExchangePresenter
     {
@@ -104,6 +105,7 @@ namespace MailMigrationWizard.Presenter
 
                 }
 
+                settings.Dispose();
                 if (!this.m_objExchView.m_ISAdvSettings)
                 {
                     this.m_objExchView.chkAdvOptions.Checked = false;
@@ -113,12 +115,14 @@ namespace MailMigrationWizard.Presenter
             {
                 m_objLogFile.Error(this.CLASS_NAME + "->AdvSettings :" + exception.Message);
                 m_objLogFile.Error("Stack Trace : " + exception.StackTrace);
+                SysUtil.ShowAlert(ResourceFile.APP_NAME, ResourceFile.INVALID_ADVANCE_SETTINGS, Choice.OK, IconType.Error);
             }
         }
 
         private void ReadCSVFile(string p_StrCSVPath)
         {
             string strFilePath = p_StrCSVPath;
+            this.m_objExchView.CSVDictionary.Clear();
             StreamReader oReader = new StreamReader(strFilePath);
             string strTmp = oReader.ReadLine();
 
@@ -126,12 +130,12 @@ namespace MailMigrationWizard.Presenter
 
             try
             {
-                while (!string.IsNullOrEmpty(strTmp))
+                while (strTmp != null)
                 {
                     string[] strArr = strTmp.Split(',');
 
-                    if (!string.IsNullOrEmpty(strArr[0]) && !string.IsNullOrEmpty(strArr[1]))
-                        this.m_objExchView.CSVDictionary.Add(strArr[0], strArr[1]);
+                    if (strArr.Length > 1 && !string.IsNullOrEmpty(strArr[0]) && !string.IsNullOrEmpty(strArr[1]))
+                        this.m_objExchView.CSVDictionary[strArr[0]] = strArr[1];
 
                     strTmp = oReader.ReadLine();
                 }
@@ -140,6 +144,10 @@ namespace MailMigrationWizard.Presenter
             {
                 m_objLogFile.Error(this.CLASS_NAME + "->ReadCSVFile :" + exception.Message);
                 m_objLogFile.Error("Stack Trace : " + exception.StackTrace);
+            }
+            finally
+            {
+                oReader.Close();
             }
         }
 
@@ -171,8 +179,9 @@ namespace MailMigrationWizard.Presenter
                             p_objAdvSetting.cmbBoxFolderList.SelectedItem = key;
                             break;
                         }
-                        string strKey = p_objAdvSetting.cmbBoxFolderList.SelectedItem.ToString();
-                        p_objAdvSetting.txtBoxChngFoldName.Text = p_objAdvSetting.objMapFoldDictionary[strKey];
+                        string strKey = Convert.ToString(p_objAdvSetting.cmbBoxFolderList.SelectedItem);
+                        if (p_objAdvSetting.objMapFoldDictionary.ContainsKey(strKey))
+                            p_objAdvSetting.txtBoxChngFoldName.Text = p_objAdvSetting.objMapFoldDictionary[strKey];
                     }
                     p_objAdvSetting.txtBoxCSVFilePath.Text = this.m_objExchView.m_StrCSVFilePath;
                     p_objAdvSetting.chkBoxIncldFold.Checked = this.m_objExchView.m_ISIncludeFoldList;

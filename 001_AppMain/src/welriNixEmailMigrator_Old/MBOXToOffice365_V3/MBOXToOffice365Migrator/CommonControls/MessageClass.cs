@@ -75,8 +75,12 @@ namespace MailMigrationWizard
                         f_strOutlookVersion = strArrMBX[1].ToLower().Trim('\r');
                     }
                 }
+                objProcess.Dispose();
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                m_objLogFile.Error("MessageClass->IsOutlook64Bit: ", ex);
+            }
 
             return bIsOutlook64Bit;
         }
@@ -105,6 +109,7 @@ namespace MailMigrationWizard
                 {
                     strProcessorType = "x86";
                 }
+                key.Close();
                 if (!string.IsNullOrEmpty(strProcessorType))
                 {
                     if (strProcessorType == "x86")
@@ -126,7 +131,7 @@ namespace MailMigrationWizard
 
                                 case "14.0":
                                     objKey1 = Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Office\\14.0\\Outlook", "Bitness", null);
-                                    if (!string.IsNullOrEmpty(objKey1.ToString()))
+                                    if (!string.IsNullOrEmpty(Convert.ToString(objKey1)))
                                     {
                                         if (objKey1.ToString() == "x64")
                                             bOutlook64Bit = true;
@@ -136,7 +141,7 @@ namespace MailMigrationWizard
                                     break;
                                 case "15.0":
                                     objKey1 = Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Office\\15.0\\Outlook", "Bitness", null);
-                                    if (!string.IsNullOrEmpty(objKey1.ToString()))
+                                    if (!string.IsNullOrEmpty(Convert.ToString(objKey1)))
                                     {
                                         if (objKey1.ToString() == "x64")
                                             bOutlook64Bit = true;
@@ -146,7 +151,7 @@ namespace MailMigrationWizard
                                     break;
                                 case "16.0":
                                     objKey1 = Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Office\\16.0\\Outlook", "Bitness", null);
-                                    if (!string.IsNullOrEmpty(objKey1.ToString()))
+                                    if (!string.IsNullOrEmpty(Convert.ToString(objKey1)))
                                     {
                                         if (objKey1.ToString() == "x64")
                                             bOutlook64Bit = true;
@@ -210,6 +215,7 @@ namespace MailMigrationWizard
                                 strOutlookVersion = "16.0";
                                 break;
                         }
+                        objKeyName.Close();
                     }
                 }
             }
