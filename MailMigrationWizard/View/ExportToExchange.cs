@@ -26,7 +26,7 @@ namespace MailMigrationWizard.View
             m_objPresenter = new ExportToExchangePresenter(this);
             chkAdvOptions = m_chkAdvanced;
             cmbExchangeVersion.DropDownStyle = ComboBoxStyle.DropDownList;
-            cmbExchangeVersion.Items.AddRange(Array.ConvertAll(Enum.GetNames(typeof(ExchangeVer)), s => (object)s));
+            cmbExchangeVersion.Items.AddRange(Enum.GetNames(typeof(ExchangeVer)));
             cmbExchangeVersion.Width = 200;
             txtAdminPassword.UseSystemPasswordChar = true;
             dtGrdVwMailboxes.Size = new Size(620, 120);
