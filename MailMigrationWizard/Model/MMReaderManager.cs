@@ -36,7 +36,7 @@ namespace MailMigrationWizard.Model
             string strMthdName = "IntializeReader";
             string p_FactoryClassName = null;
             string p_DllName = null;
-            bool flag = false;
+            bool bRet = false;
             try
             {
                 this.GetClassNameFromReaderXMLFile(MessageClass.ReaderName, out p_FactoryClassName, out p_DllName);
@@ -48,7 +48,7 @@ namespace MailMigrationWizard.Model
                     this.m_ReaderObj.OnUpdatePercentage += new TORTEZA.Reader.UpdatePercentage(this.f_objReader_OnUpdatePercentage);
                     this.m_ReaderObj.OnFolderFound += new TORTEZA.Reader.FolderFound(this.f_objReader_OnFolderFound);
                     this.m_ReaderObj.OnFolderCompletion += new TORTEZA.Reader.FolderCompletion(this.f_objReader_OnFolderCompletion);
-                    flag = true;
+                    bRet = true;
                 }
             }
             catch (Exception exception)
@@ -56,7 +56,7 @@ namespace MailMigrationWizard.Model
                 m_objLogFile.Error(this.CLASS_NAME + "->" + strMthdName + ": " + exception.Message);
                 m_objLogFile.Error("Stack Trace : " + exception.StackTrace);
             }
-            return flag;
+            return bRet;
         }
 
         public void StartScan(ScanParams p_objScanParams)

@@ -23,27 +23,27 @@ namespace MailMigrationWizard.Model
         {
             add
             {
-                ExportDriveFull full;
-                ExportDriveFull full2 = this.m_objExportDriveFull;
+                ExportDriveFull objSeenHandlers;
+                ExportDriveFull objCurrentHandlers = this.m_objExportDriveFull;
                 do
                 {
-                    full = full2;
-                    ExportDriveFull full3 = (ExportDriveFull) Delegate.Combine(full, value);
-                    full2 = Interlocked.CompareExchange<ExportDriveFull>(ref this.m_objExportDriveFull, full3, full);
+                    objSeenHandlers = objCurrentHandlers;
+                    ExportDriveFull objNewHandlers = (ExportDriveFull) Delegate.Combine(objSeenHandlers, value);
+                    objCurrentHandlers = Interlocked.CompareExchange<ExportDriveFull>(ref this.m_objExportDriveFull, objNewHandlers, objSeenHandlers);
                 }
-                while (full2 != full);
+                while (objCurrentHandlers != objSeenHandlers);
             }
             remove
             {
-                ExportDriveFull full;
-                ExportDriveFull full2 = this.m_objExportDriveFull;
+                ExportDriveFull objSeenHandlers;
+                ExportDriveFull objCurrentHandlers = this.m_objExportDriveFull;
                 do
                 {
-                    full = full2;
-                    ExportDriveFull full3 = (ExportDriveFull) Delegate.Remove(full, value);
-                    full2 = Interlocked.CompareExchange<ExportDriveFull>(ref this.m_objExportDriveFull, full3, full);
+                    objSeenHandlers = objCurrentHandlers;
+                    ExportDriveFull objNewHandlers = (ExportDriveFull) Delegate.Remove(objSeenHandlers, value);
+                    objCurrentHandlers = Interlocked.CompareExchange<ExportDriveFull>(ref this.m_objExportDriveFull, objNewHandlers, objSeenHandlers);
                 }
-                while (full2 != full);
+                while (objCurrentHandlers != objSeenHandlers);
             }
         }
 
@@ -51,27 +51,27 @@ namespace MailMigrationWizard.Model
         {
             add
             {
-                ExportFailure failure;
-                ExportFailure failure2 = this.m_objExportFailure;
+                ExportFailure objSeenHandlers;
+                ExportFailure objCurrentHandlers = this.m_objExportFailure;
                 do
                 {
-                    failure = failure2;
-                    ExportFailure failure3 = (ExportFailure) Delegate.Combine(failure, value);
-                    failure2 = Interlocked.CompareExchange<ExportFailure>(ref this.m_objExportFailure, failure3, failure);
+                    objSeenHandlers = objCurrentHandlers;
+                    ExportFailure objNewHandlers = (ExportFailure) Delegate.Combine(objSeenHandlers, value);
+                    objCurrentHandlers = Interlocked.CompareExchange<ExportFailure>(ref this.m_objExportFailure, objNewHandlers, objSeenHandlers);
                 }
-                while (failure2 != failure);
+                while (objCurrentHandlers != objSeenHandlers);
             }
             remove
             {
-                ExportFailure failure;
-                ExportFailure failure2 = this.m_objExportFailure;
+                ExportFailure objSeenHandlers;
+                ExportFailure objCurrentHandlers = this.m_objExportFailure;
                 do
                 {
-                    failure = failure2;
-                    ExportFailure failure3 = (ExportFailure) Delegate.Remove(failure, value);
-                    failure2 = Interlocked.CompareExchange<ExportFailure>(ref this.m_objExportFailure, failure3, failure);
+                    objSeenHandlers = objCurrentHandlers;
+                    ExportFailure objNewHandlers = (ExportFailure) Delegate.Remove(objSeenHandlers, value);
+                    objCurrentHandlers = Interlocked.CompareExchange<ExportFailure>(ref this.m_objExportFailure, objNewHandlers, objSeenHandlers);
                 }
-                while (failure2 != failure);
+                while (objCurrentHandlers != objSeenHandlers);
             }
         }
 
@@ -92,7 +92,7 @@ namespace MailMigrationWizard.Model
             string p_FactoryClassName = null;
             string p_DllName = null;
             string pDllPath = null;
-            bool flag = false;
+            bool bRet = false;
             try
             {
                 this.GetClassNameFromWriterXMLFile(p_TargetType, out p_FactoryClassName, out p_DllName, p_Version);
@@ -100,7 +100,7 @@ namespace MailMigrationWizard.Model
                 this.m_WriterObj = this.CreateWriter(p_FactoryClassName, pDllPath, p_objParams);
                 if (this.m_WriterObj != null)
                 {
-                    flag = true;
+                    bRet = true;
                 }
             }
             catch (Exception exception)
@@ -108,7 +108,7 @@ namespace MailMigrationWizard.Model
                 m_objLogFile.Error(this.CLASS_NAME + "->" + strMthdName + ": " + exception.Message);
                 m_objLogFile.Error("Stack Trace : " + exception.StackTrace);
             }
-            return flag;
+            return bRet;
         }
 
         private IWriter CreateWriter(string p_FactoryClass, string p_DllPath, object[] p_WriterParams)

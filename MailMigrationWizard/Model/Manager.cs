@@ -1051,7 +1051,7 @@ namespace MailMigrationWizard.Model
         {
             try
             {
-                System.Net.IPHostEntry i = System.Net.Dns.GetHostEntry("www.google.com");
+                System.Net.IPHostEntry objHostEntry = System.Net.Dns.GetHostEntry("www.google.com");
                 return true;
             }
             catch (Exception)
@@ -1082,19 +1082,19 @@ namespace MailMigrationWizard.Model
 
         private float GetFileSize(string p_strFilePath)
         {
-            long templ = 1048576;//1024 * 1024; //1 MB
-            long t = 0;
-            float temp2 = 0.0f;
+            long lngBytesPerMB = 1048576;//1024 * 1024; //1 MB
+            long lngWholeMB = 0;
+            float fRemainingKB = 0.0f;
             float result = 0;
             try
             {
-                t = m_lngExportedBytes / templ;
-                temp2 = ((m_lngExportedBytes % templ) / 1024);
+                lngWholeMB = m_lngExportedBytes / lngBytesPerMB;
+                fRemainingKB = ((m_lngExportedBytes % lngBytesPerMB) / 1024);
 
-                if (t != 0)
-                    result = (float)Math.Round((t + (temp2 / 1024)), 2);
+                if (lngWholeMB != 0)
+                    result = (float)Math.Round((lngWholeMB + (fRemainingKB / 1024)), 2);
                 else
-                    result = (float)Math.Round((t + (temp2 / 1024)), 4);
+                    result = (float)Math.Round((lngWholeMB + (fRemainingKB / 1024)), 4);
             }
             catch (Exception ex)
             {

@@ -102,17 +102,17 @@ namespace MailMigrationWizard.Presenter
 
                  if (string.IsNullOrEmpty(objFolderBrowserDialog.SelectedPath))
                          return;
-                 string pstFolder = objFolderBrowserDialog.SelectedPath;
+                 string strSelectedFolder = objFolderBrowserDialog.SelectedPath;
 
-                 string strRoot = Path.GetPathRoot(pstFolder);
+                 string strRoot = Path.GetPathRoot(strSelectedFolder);
                  string[] files=null;
-                 if (pstFolder == strRoot)
+                 if (strSelectedFolder == strRoot)
                  {
-                      files = Directory.GetFiles(pstFolder, "*.*", SearchOption.TopDirectoryOnly);
+                      files = Directory.GetFiles(strSelectedFolder, "*.*", SearchOption.TopDirectoryOnly);
                  }
                  else
                  {
-                      files = GetReadableFiles(pstFolder);
+                      files = GetReadableFiles(strSelectedFolder);
                  }
 
                  foreach (String file in files)
