@@ -49,30 +49,30 @@ namespace MailMigrationWizard
             bool bIsOutlook64Bit = false;
             try
             {
-                string AppStartupPath = Application.StartupPath + "\\SysCheckPrerequisite.exe";
+                string strCheckerPath = Application.StartupPath + "\\SysCheckPrerequisite.exe";
 
                 Process objProcess = new Process();
                 objProcess.StartInfo.CreateNoWindow = true;
                 objProcess.StartInfo.UseShellExecute = false;
                 objProcess.StartInfo.RedirectStandardOutput = true;
                 objProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                objProcess.StartInfo.FileName = AppStartupPath;
+                objProcess.StartInfo.FileName = strCheckerPath;
                 objProcess.StartInfo.Arguments = "IsOutlook64Bit";
                 objProcess.Start();
 
-                if(File.Exists(AppStartupPath))
+                if(File.Exists(strCheckerPath))
                 {
-                    string strMBX1 = objProcess.StandardOutput.ReadToEnd();
+                    string strOutput = objProcess.StandardOutput.ReadToEnd();
 
                     objProcess.WaitForExit();
 
-                    string[] strArrMBX = strMBX1.Split('\n');
-                    if (strArrMBX != null && strArrMBX.Length > 0)
+                    string[] strArrOutputLines = strOutput.Split('\n');
+                    if (strArrOutputLines != null && strArrOutputLines.Length > 0)
                     {
-                        if (strArrMBX[0].ToLower().Trim('\r') == "true")
+                        if (strArrOutputLines[0].ToLower().Trim('\r') == "true")
                             bIsOutlook64Bit = true;
                         else bIsOutlook64Bit = false;
-                        f_strOutlookVersion = strArrMBX[1].ToLower().Trim('\r');
+                        f_strOutlookVersion = strArrOutputLines[1].ToLower().Trim('\r');
                     }
                 }
                 objProcess.Dispose();
@@ -91,7 +91,7 @@ namespace MailMigrationWizard
             String strMthdName = "CheckOutlookIs64Bit";
             String strProcessorType = "";
             f_strOutlookVersion = "";
-            object objKey1 = null;
+            object objBitness = null;
             bool bOutlook64Bit = false;
 
             try
@@ -130,30 +130,30 @@ namespace MailMigrationWizard
                                     break;
 
                                 case "14.0":
-                                    objKey1 = Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Office\\14.0\\Outlook", "Bitness", null);
-                                    if (!string.IsNullOrEmpty(Convert.ToString(objKey1)))
+                                    objBitness = Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Office\\14.0\\Outlook", "Bitness", null);
+                                    if (!string.IsNullOrEmpty(Convert.ToString(objBitness)))
                                     {
-                                        if (objKey1.ToString() == "x64")
+                                        if (objBitness.ToString() == "x64")
                                             bOutlook64Bit = true;
                                         else
                                             bOutlook64Bit = false;
                                     }
                                     break;
                                 case "15.0":
-                                    objKey1 = Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Office\\15.0\\Outlook", "Bitness", null);
-                                    if (!string.IsNullOrEmpty(Convert.ToString(objKey1)))
+                                    objBitness = Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Office\\15.0\\Outlook", "Bitness", null);
+                                    if (!string.IsNullOrEmpty(Convert.ToString(objBitness)))
                                     {
-                                        if (objKey1.ToString() == "x64")
+                                        if (objBitness.ToString() == "x64")
                                             bOutlook64Bit = true;
                                         else
                                             bOutlook64Bit = false;
                                     }
                                     break;
                                 case "16.0":
-                                    objKey1 = Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Office\\16.0\\Outlook", "Bitness", null);
-                                    if (!string.IsNullOrEmpty(Convert.ToString(objKey1)))
+                                    objBitness = Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\Office\\16.0\\Outlook", "Bitness", null);
+                                    if (!string.IsNullOrEmpty(Convert.ToString(objBitness)))
                                     {
-                                        if (objKey1.ToString() == "x64")
+                                        if (objBitness.ToString() == "x64")
                                             bOutlook64Bit = true;
                                         else
                                             bOutlook64Bit = false;
